@@ -1,0 +1,10 @@
+using GooglePlayGames.BasicApi.Multiplayer;
+
+
+namespace GooglePlayGames.BasicApi
+{
+		/// <summary>
+		/// Called with each received invitation and whether it should be accepted automatically.
+		/// </summary>
+		public delegate void InvitationReceivedDelegate(Invitation invitation, bool shouldAutoAccept);
+}
