@@ -56,6 +56,7 @@ public class GameManager : MonoBehaviour
 	public static bool resetArrows = false;
 	public static bool showQuitButton = false;
 	public static bool isFullVersion = false;
+	public static bool uryhngfut { get { return isFullVersion; } }
 	public static bool useGamecircle = false;
 
 	private const int defaultFontSize = 20;

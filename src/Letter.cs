@@ -322,6 +322,21 @@ public class Letter
         return n < 6;
     }
 
+    /// <summary>
+    /// True when letter is in one of the 26 cells around this one; direction is then the step
+    /// from here to it, so that GetAdjacentLetter(direction) gives it back.
+    /// </summary>
+    public bool GetAdjacencyVector(Letter letter, out Vector3 direction)
+    {
+        direction = Vector3.zero;
+        if (!IsAdjacentTo(letter))
+        {
+            return false;
+        }
+        direction = new Vector3(letter.cubePositions[0] - cubePositions[0], letter.cubePositions[1] - cubePositions[1], letter.cubePositions[2] - cubePositions[2]);
+        return true;
+    }
+
     public void AddWord(Word word)
     {
         words.Add(word);

@@ -85,6 +85,7 @@ public class WordCube
 
     private int maxRandomIterations = 601006;
     private float averageCount = 1f;
+    [NonSerialized]
     private System.Random random = new System.Random();
     private int[] averageWordsFound = new int[20];
     private int[] tmp = new int[3];
@@ -1139,7 +1140,7 @@ public class WordCube
         for (int i = 0; i < wordChars.Length; i++)
         {
             int j = wordChars.Length - i - 1;
-            if (targetChars[i] != '\0' && wordChars[i] != targetChars[j])
+            if (targetChars[j] != '\0' && wordChars[i] != targetChars[j])
             {
                 same = false;
                 break;

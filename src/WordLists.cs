@@ -291,3 +291,13 @@ public class WordLists : MonoBehaviour
 		}
 	}
 }
+
+/// <summary>
+/// What ExistsBothWays finds: the word read forwards, read backwards, or no word.
+/// </summary>
+public static class wordExists
+{
+	public const int forwards = 1;
+	public const int backwards = -1;
+	public const int notExists = 0;
+}
