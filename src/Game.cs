@@ -2329,10 +2329,10 @@ public class Game : MonoBehaviour
 		wt.RemoveWord(selectedWord);
 		wordCube.RemoveWord(false, selectedWord, RemoveLetter);
 		StartCoroutine(GetVisibleWords());
-		// Filler letters used in a found word go as well.
+		// Filler letters used in a found word, and in no word still in the cube, go as well.
 		foreach (Letter l in highlightedLetters)
 		{
-            if (l.isInFillLetter)
+            if (l.isInFillLetter && l.words.Count == 0)
             {
 				RemoveLetter(l);
 				Debug.Log("Word selected from incidental letters, removing both word and letters");

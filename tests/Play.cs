@@ -26,10 +26,11 @@ static class Play
         Time.timeScale = 1;
         GameManager.isGamePaused = GameManager.isShowingHelp = false;
         GameManager.wordCube = null;
+        GameManager.isFullVersion = false;
+        GameServices.KillAd();
         Player.log.Clear();
         Player.buildScene = Scenes.Build;
-        Player.Load("MainMenu");
-        Player.Frame();
+        Load("MainMenu");
     }
 
     public static void Wait(float seconds) { Player.Run(seconds); }
@@ -41,6 +42,13 @@ static class Play
             Assert.True(t < seconds, "timed out");
             Player.Frame();
         }
+        Player.Frame();
+    }
+
+    public static void Load(string scene)
+    {
+        Player.Load(scene);
+        Player.Frame();
     }
 
     public static void Click(string name)
@@ -80,18 +88,41 @@ static class Play
         Release();
     }
 
+    /// <summary>
+    /// A tap in the middle of a rectangle that OnGUI measures from the top of the screen.
+    /// </summary>
+    public static void Tap(float x, float y, float width, float height)
+    {
+        Press(new Vector2(x + width / 2, Screen.height - y - height / 2));
+        Release();
+    }
+
     public static Vector3 ScreenPoint(Letter l) { return Camera.main.WorldToScreenPoint(l.letterCube.transform.position); }
 
-    public static void DragAcross(IEnumerable<Letter> letters) { Drag(letters.Select(ScreenPoint).ToArray()); }
+    public static void DragAcross(IEnumerable<Letter> letters) { Drag(letters.Select(l => PickPoint(l).Value).ToArray()); }
 
     /// <summary>
-    /// Whether the pointer on the letter's cube picks that cube.
+    /// A point on the screen where the pointer picks the letter's cube, or none.
     /// </summary>
-    public static bool Seen(Letter l)
+    public static Vector3? PickPoint(Letter l)
     {
-        return l.letterCube != null && Physics.Raycast(Camera.main.ScreenPointToRay(ScreenPoint(l)), out RaycastHit hit, 10000, ~(1 << Game.objectCubesLayer))
-            && hit.collider.gameObject == l.letterCube.gameObject;
+        if (l.letterCube == null)
+        {
+            return null;
+        }
+        Vector3[] offsets = { Vector3.zero, Vector3.left, Vector3.right, Vector3.down, Vector3.up, Vector3.forward, Vector3.back };
+        foreach (Vector3 offset in offsets)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(l.letterCube.transform.position + Game.rootObject.transform.rotation * offset * 0.4f);
+            if (Physics.Raycast(Camera.main.ScreenPointToRay(p), out RaycastHit hit, 10000, ~(1 << Game.objectCubesLayer)) && hit.collider.gameObject == l.letterCube.gameObject)
+            {
+                return p;
+            }
+        }
+        return null;
     }
+
+    public static bool Seen(Letter l) { return PickPoint(l) != null; }
 
     public static List<Letter> Letters(Game game)
     {
@@ -105,20 +136,101 @@ static class Play
 
     /// <summary>
     /// A word of the cube whose every letter the pointer can reach, turning the cube by dragging
-    /// beside it until there is one.
+    /// until the open side of a word faces the screen.
     /// </summary>
     public static Word SeenWord(Game game)
     {
-        for (int turn = 0; turn < 40; turn++)
+        Vector3 goal = Vector3.back;
+        var blocked = new List<Word>();
+        for (int turn = 0; turn < 300; turn++)
         {
-            Word word = Words(game).FirstOrDefault(w => w.letters.All(Seen));
+            List<Word> words = Words(game);
+            Word word = words.FirstOrDefault(w => w.letters.All(Seen));
             if (word != null)
             {
                 return word;
             }
-            Drag(new Vector2(1100, 360), new Vector2(1080, 360), new Vector2(1060, 360), new Vector2(1040, 360));
-            Wait(1);
+            Word target = words.FirstOrDefault(w => !blocked.Contains(w) && OpenSide(w) != Vector3.zero);
+            if (target == null)
+            {
+                blocked.Clear();
+                continue;
+            }
+            Vector3 facing = Game.rootObject.transform.rotation * OpenSide(target);
+            if (Vector3.Dot(facing, goal) > 0.98f)
+            {
+                blocked.Add(target);
+                continue;
+            }
+            float step = 3 + 17 * Mathf.Clamp01((1 - Vector3.Dot(facing, goal)) * 2);
+            Vector3 middle = Camera.main.WorldToScreenPoint(Game.rootObject.transform.position);
+            if (Mathf.Abs(facing.x) > Mathf.Abs(facing.y))
+            {
+                Drag(new Vector2(1270, middle.y), new Vector2(1270 - Math.Sign(facing.x) * step, middle.y));
+            }
+            else
+            {
+                Drag(new Vector2(middle.x, 5), new Vector2(middle.x, 5 - Math.Sign(facing.y) * step));
+            }
+            Wait(0.5f);
         }
-        throw new Exception("no word in view");
+        var ws = Words(game);
+        throw new Exception("no word in view: " + string.Join(",", ws.Select(w => w.characters + ":" + w.letters.Count(Seen) + "/" + w.Length + " open " + OpenSide(w) + " facing " + (Game.rootObject.transform.rotation * OpenSide(w)) + (w.letters.Any(l => l.letterCube == null) ? "nocube" : ""))));
+    }
+
+    /// <summary>
+    /// The direction, in the cube's own space, of a side where no shown letter covers the word.
+    /// </summary>
+    static Vector3 OpenSide(Word word)
+    {
+        Vector3[] sides = { Vector3.left, Vector3.right, Vector3.down, Vector3.up, Vector3.forward, Vector3.back };
+        for (int side = 0; side < 6; side++)
+        {
+            if (word.letters.All(l => l.letterCube != null && Covering(l, side) == null))
+            {
+                return sides[side];
+            }
+        }
+        return Vector3.zero;
+    }
+
+    static Letter Covering(Letter l, int side)
+    {
+        Letter next = l.GetAdjacentLetter(new Vector3(side / 2 == 0 ? side * 2 - 1 : 0, side / 2 == 1 ? side * 2 - 5 : 0, side / 2 == 2 ? side * 2 - 9 : 0));
+        return next != null && next.letterCube != null && next.letterCube.isEnabled ? next : null;
+    }
+
+    /// <summary>
+    /// Letters in view, in a straight line and partly filler, that spell a word of the lists that
+    /// is not in the cube, starting new games until there are some.
+    /// </summary>
+    public static Letter[] BonusLetters(Game game)
+    {
+        for (int tries = 0; tries < 20; tries++)
+        {
+            var letters = Letters(game).Where(Seen).ToList();
+            var words = Words(game);
+            foreach (Letter first in letters)
+            {
+                for (int d = 0; d < 27; d++)
+                {
+                    var step = new Vector3(d % 3 - 1, d / 3 % 3 - 1, d / 9 - 1);
+                    var line = new List<Letter> { first };
+                    for (Letter l = first.GetAdjacentLetter(step); l != null && step != Vector3.zero && letters.Contains(l) && line.Count < 5; l = l.GetAdjacentLetter(step))
+                    {
+                        line.Add(l);
+                        string s = new string(line.Select(x => x.letterChar).ToArray());
+                        string found = string.Empty;
+                        if (line.Count > 2 && Game.wordLists.ExistsBothWays(s, ref found) != 0 && !words.Any(w => w.Is(s)) && line.Any(x => x.words.Count == 0))
+                        {
+                            return line.ToArray();
+                        }
+                    }
+                }
+            }
+            Load("MainMenu");
+            game = NewGame();
+        }
+        throw new Exception("no bonus word in view");
     }
 }
