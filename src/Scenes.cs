@@ -217,7 +217,7 @@ public static class Scenes
         Make("Progress outer", progress).AddComponent<Image>().GetComponent<RectTransform>().sizeDelta = new Vector2(300, 20);
         Make("Progress inner1", progress).AddComponent<Image>().GetComponent<RectTransform>().sizeDelta = new Vector2(300, 20);
         Make("Progress inner2", progress).AddComponent<Image>();
-        MakeText("Number", Make("Number container", progress));
+        MakeText("Number", Make("Number container", progress)).text = "10";
         Make("Progress number", progress);
         MakeText("Bonus", null);
 

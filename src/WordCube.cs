@@ -1140,7 +1140,7 @@ public class WordCube
         for (int i = 0; i < wordChars.Length; i++)
         {
             int j = wordChars.Length - i - 1;
-            if (targetChars[j] != '\0' && wordChars[i] != targetChars[j])
+            if (targetChars[i] != '\0' && wordChars[i] != targetChars[j])
             {
                 same = false;
                 break;

@@ -157,8 +157,8 @@ public class JobTests
         Play.Click("SaveAndQuit");
         var words = Play.Words(game).Select(w => w.characters).OrderBy(w => w).ToList();
         Quaternion turn = Game.rootObject.transform.rotation;
-        Score score = game.GetComponent<Score>();
-        int points = score.currentScore;
+        int points = game.GetComponent<Score>().currentScore;
+        float time = Play.Cube(game).gameTime;
         Play.Until(() => GameObject.Find("MainMenu") != null);
 
         Play.Click("Load Game");
@@ -168,7 +168,7 @@ public class JobTests
         Assert.Equal(words, Play.Words(game).Select(w => w.characters).OrderBy(w => w).ToList());
         Assert.True(Angle(turn, Game.rootObject.transform.rotation) < 0.1f);
         Assert.Equal(points, game.GetComponent<Score>().currentScore);
-        Assert.True(GameManager.wordCube.gameTime > 3);
+        Assert.InRange(Play.Cube(game).gameTime, time, time + 1.1f);
     }
 
     [Fact]
@@ -179,12 +179,14 @@ public class JobTests
         Play.Click("Menu button");
         Score score = game.GetComponent<Score>();
         Play.Wait(5);
-        float elapsed = score.totalElapsedTime;
+        float elapsed = score.totalElapsedTime, time = Play.Cube(game).gameTime;
         Play.Wait(2);
         Assert.Equal(elapsed, score.totalElapsedTime);
+        Assert.Equal(time, Play.Cube(game).gameTime);
         Play.Click("Resume");
         Play.Wait(3);
         Assert.True(score.totalElapsedTime > elapsed);
+        Assert.True(Play.Cube(game).gameTime > time);
         Play.Wait(1);
         Play.Click("Menu button");
         Play.Click("Quit");

@@ -124,6 +124,11 @@ static class Play
 
     public static bool Seen(Letter l) { return PickPoint(l) != null; }
 
+    public static WordCube Cube(Game game)
+    {
+        return (WordCube)typeof(Game).GetField("wordCube", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+    }
+
     public static List<Letter> Letters(Game game)
     {
         return game.cubes.Select(c => c.GetComponent<LetterCube>().letter).Where(l => l != null).ToList();
@@ -138,13 +143,13 @@ static class Play
     /// A word of the cube whose every letter the pointer can reach, turning the cube by dragging
     /// until the open side of a word faces the screen.
     /// </summary>
-    public static Word SeenWord(Game game)
+    public static Word SeenWord(Game game, Func<Word, bool> wanted = null)
     {
         Vector3 goal = Vector3.back;
         var blocked = new List<Word>();
         for (int turn = 0; turn < 300; turn++)
         {
-            List<Word> words = Words(game);
+            List<Word> words = Words(game).Where(wanted ?? (w => true)).ToList();
             Word word = words.FirstOrDefault(w => w.letters.All(Seen));
             if (word != null)
             {
