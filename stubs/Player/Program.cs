@@ -54,7 +54,8 @@ static class Program
     }
 
     /// <summary>
-    /// What the screen shows: texts, what OnGUI drew, and each drawn letter cube, nearest first.
+    /// What the screen shows: texts, what OnGUI drew, and each letter cube in sight at its middle,
+    /// nearest first.
     /// </summary>
     static void PrintScreen()
     {
@@ -67,6 +68,7 @@ static class Program
         var cubes = UnityEngine.Object.FindObjectsOfType<LetterCube>()
             .Where(c => c.letter != null && c.GetComponent<MeshRenderer>().enabled)
             .Select(c => (c, p: camera.WorldToScreenPoint(c.transform.position)))
+            .Where(t => Physics.Raycast(camera.ScreenPointToRay(t.p), out RaycastHit hit, 10000, ~(1 << Game.objectCubesLayer)) && hit.collider.gameObject == t.c.gameObject)
             .OrderBy(t => t.p.z);
         foreach (var (cube, p) in cubes)
         {
