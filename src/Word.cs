@@ -127,24 +127,12 @@ public class Word
 
     public void HideOccluders()
     {
-        foreach (Letter l in occluders)
-        {
-            if (l.letterCube != null)
-            {
-                l.letterCube.Disable();
-            }
-        }
+        ForEachCube(occluders, c => c.Disable());
     }
 
     public void ShowOccluders()
     {
-        foreach (Letter l in occluders)
-        {
-            if (l.letterCube != null)
-            {
-                l.letterCube.Enable();
-            }
-        }
+        ForEachCube(occluders, c => c.Enable());
     }
 
     public bool Test()
@@ -154,44 +142,34 @@ public class Word
 
     public void Highlight()
     {
-        foreach (Letter l in letters)
-        {
-            if (l.letterCube != null)
-            {
-                l.letterCube.Highlight();
-            }
-        }
+        ForEachCube(letters, c => c.Highlight());
     }
 
     public void UnHighlight()
     {
-        foreach (Letter l in letters)
-        {
-            if (l.letterCube != null)
-            {
-                l.letterCube.UnHighlight();
-            }
-        }
+        ForEachCube(letters, c => c.UnHighlight());
     }
 
     public void HighlightFade()
     {
-        foreach (Letter l in letters)
-        {
-            if (l.letterCube != null)
-            {
-                l.letterCube.HighlightFade();
-            }
-        }
+        ForEachCube(letters, c => c.HighlightFade());
     }
 
     public void SetDefaultColor()
+    {
+        ForEachCube(letters, c => c.SetDefaultColor());
+    }
+
+    /// <summary>
+    /// The same call on the cube of each letter that has one.
+    /// </summary>
+    private static void ForEachCube(IEnumerable<Letter> letters, System.Action<LetterCube> call)
     {
         foreach (Letter l in letters)
         {
             if (l.letterCube != null)
             {
-                l.letterCube.SetDefaultColor();
+                call(l.letterCube);
             }
         }
     }

@@ -39,9 +39,11 @@ public class JobTests
             Play.Click("New Game");
             Play.Wait(1);
             Assert.NotNull(GameObject.Find("LevelSelect"));
-            Play.Click("Level " + level);
-            Play.Until(() => GameObject.Find("Game") != null);
+            Game game = Play.NewGame(level, false);
             Assert.Equal(6 + level, Game.size);
+            Assert.Equal(6 + level, Play.Cube(game).cells.GetLength(0));
+            Assert.True(Play.Words(game).Count >= 35 * level);
+            Assert.DoesNotContain(Player.log, l => l.Contains("Exception"));
         }
         Play.Start();
         Play.Click("New Game");

@@ -64,10 +64,13 @@ static class Play
     /// <summary>
     /// From the main menu to a built cube of that level, ready to play.
     /// </summary>
-    public static Game NewGame(int level = 1)
+    public static Game NewGame(int level = 1, bool fromMenu = true)
     {
-        Click("New Game");
-        Wait(1);
+        if (fromMenu)
+        {
+            Click("New Game");
+            Wait(1);
+        }
         Click("Level " + level);
         Until(() => GameObject.Find("Word found") != null && Text("Word found").Contains("words to find"));
         Wait(1.5f);
