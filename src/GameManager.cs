@@ -629,13 +629,13 @@ public class GameManager : MonoBehaviour
 
 	void Start()
 	{
-		achivement_1_found = GameServices.GetInt("achievementId1") == 1 ? true : false;
-		achivement_2_found = GameServices.GetInt("achievementId2") == 1 ? true : false;
-		achivement_3_found = GameServices.GetInt("achievementId3") == 1 ? true : false;
-		achivement_4_found = GameServices.GetInt("achievementId4") == 1 ? true : false;
-		achivement_5_found = GameServices.GetInt("achievementId5") == 1 ? true : false;
-		achivement_6_found = GameServices.GetInt("achievementId6") == 1 ? true : false;
-		achivement_7_found = GameServices.GetInt("achievementId7") == 1 ? true : false;
+		achivement_1_found = GameServices.GetInt(GameServices.achievementId1) == 1 ? true : false;
+		achivement_2_found = GameServices.GetInt(GameServices.achievementId2) == 1 ? true : false;
+		achivement_3_found = GameServices.GetInt(GameServices.achievementId3) == 1 ? true : false;
+		achivement_4_found = GameServices.GetInt(GameServices.achievementId4) == 1 ? true : false;
+		achivement_5_found = GameServices.GetInt(GameServices.achievementId5) == 1 ? true : false;
+		achivement_6_found = GameServices.GetInt(GameServices.achievementId6) == 1 ? true : false;
+		achivement_7_found = GameServices.GetInt(GameServices.achievementId7) == 1 ? true : false;
 
         isShowingError = false;
 		errorPanel = GameObject.Find("Leaderboard Error Panel");

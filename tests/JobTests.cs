@@ -210,6 +210,7 @@ public class JobTests
         }
         Assert.Empty(Play.Words(game));
         Play.Wait(12);
+        Player.log.Clear();
         Assert.NotNull(GameObject.Find("s1"));
         Assert.NotNull(GameObject.Find("sc1"));
         Assert.NotNull(GameObject.Find("w1"));
@@ -217,6 +218,10 @@ public class JobTests
         Assert.Equal(game.GetComponent<Score>().currentScore, PlayGamesPlatform.Instance.scores[GameServices.leaderboardId1]);
         Assert.Equal(100, PlayGamesPlatform.Instance.achievements[GameServices.achievementId4]);
         Assert.False(GameManager.HasSavedGame);
+
+        Play.Load("MainMenu");
+        GameManager.UnlockAchievement(4, 100);
+        Assert.False(Play.Logged("Unlocking achievement 4"), "an unlocked achievement is not reported again");
     }
 
     [Fact]

@@ -57,8 +57,7 @@ namespace Soomla.Store
 
     public class PurchasableVirtualItem
     {
-        public string ID, ItemId, Name, Description;
-        public PurchaseWithMarket PurchaseType;
+        public string ID, ItemId, Name;
     }
 
     public class NonConsumableItem : PurchasableVirtualItem
@@ -67,8 +66,6 @@ namespace Soomla.Store
         {
             ID = ItemId = itemId;
             Name = name;
-            Description = description;
-            PurchaseType = purchaseType;
         }
     }
 

@@ -24,7 +24,13 @@ namespace UnityEngine
         public override bool Equals(object o) { return o is Object other ? this == other : o == null && destroyed; }
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public static void Destroy(Object o) { Player.destroyQueue.Add(o); }
+        public static void Destroy(Object o)
+        {
+            if (o != null)
+            {
+                Player.destroyQueue.Add(o);
+            }
+        }
 
         public static void DontDestroyOnLoad(Object o)
         {

@@ -194,7 +194,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh sharedMesh = new Mesh();
+        readonly Mesh sharedMesh = new Mesh();
         Mesh mesh_;
 
         public Mesh mesh
