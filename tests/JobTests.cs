@@ -288,10 +288,12 @@ public class JobTests
     public void LeaderboardsAndAchievements()
     {
         Play.Start();
-        PlayGamesPlatform.Instance.scores["board"] = 12;
+        Assert.True(GameObject.Find("Leaderboards").GetComponent<Button>().interactable);
+        GameServices.AddToLeaderboards(12, "board");
+        GameServices.UnlockAchievement("medal", 5);
+        Player.log.Clear();
         Play.Click("Leaderboards");
         Assert.True(Play.Logged("Leaderboard board: 12"));
-        PlayGamesPlatform.Instance.achievements["medal"] = 100;
         Play.Click("Achievements");
         Assert.True(Play.Logged("Achievement medal: 100%"));
     }
