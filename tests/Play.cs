@@ -171,14 +171,15 @@ static class Play
                 continue;
             }
             float step = 3 + 17 * Mathf.Clamp01((1 - Vector3.Dot(facing, goal)) * 2);
-            Vector3 middle = Camera.main.WorldToScreenPoint(Game.rootObject.transform.position);
-            if (Mathf.Abs(facing.x) > Mathf.Abs(facing.y))
+            Vector3 middle = Letters(game).Select(ScreenPoint).Aggregate((a, b) => a + b) / game.cubes.Count;
+            Vector2 press = new[] { new Vector2(middle.x, 5), new Vector2(middle.x, 715) }.FirstOrDefault(p => !Physics.Raycast(Camera.main.ScreenPointToRay(p), out RaycastHit hit));
+            if (Mathf.Abs(facing.x) > Mathf.Abs(facing.y) || press == Vector2.zero)
             {
                 Drag(new Vector2(1270, middle.y), new Vector2(1270 - Math.Sign(facing.x) * step, middle.y));
             }
             else
             {
-                Drag(new Vector2(middle.x, 5), new Vector2(middle.x, 5 - Math.Sign(facing.y) * step));
+                Drag(press, press - new Vector2(0, Math.Sign(facing.y) * step));
             }
             Wait(0.5f);
         }
