@@ -170,7 +170,9 @@ static class Play
                 blocked.Add(target);
                 continue;
             }
-            float step = 3 + 17 * Mathf.Clamp01((1 - Vector3.Dot(facing, goal)) * 2);
+            // A drag of d pixels turns the cube d degrees, then it coasts about d * d / 4 more.
+            float angle = Mathf.Acos(Vector3.Dot(facing, goal)) * 180 / Mathf.PI;
+            float step = Math.Max(2, 2 * (Mathf.Sqrt(1 + angle / 2) - 1));
             Vector3 middle = Letters(game).Select(ScreenPoint).Aggregate((a, b) => a + b) / game.cubes.Count;
             Vector2 press = new[] { new Vector2(middle.x, 5), new Vector2(middle.x, 715) }.FirstOrDefault(p => !Physics.Raycast(Camera.main.ScreenPointToRay(p), out RaycastHit hit));
             if (Mathf.Abs(facing.x) > Mathf.Abs(facing.y) || press == Vector2.zero)
