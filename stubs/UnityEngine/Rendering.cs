@@ -125,9 +125,8 @@ namespace UnityEngine
             {
                 return false;
             }
-            Vector3 n = Vector3.zero;
             float sign = dir[axis] > 0 ? -1 : 1;
-            n = axis == 0 ? new Vector3(sign, 0, 0) : axis == 1 ? new Vector3(0, sign, 0) : new Vector3(0, 0, sign);
+            Vector3 n = axis == 0 ? new Vector3(sign, 0, 0) : axis == 1 ? new Vector3(0, sign, 0) : new Vector3(0, 0, sign);
             hit.collider = this;
             hit.distance = near;
             hit.point = ray.GetPoint(near);
@@ -194,16 +193,18 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        readonly Mesh sharedMesh = new Mesh();
         Mesh mesh_;
 
+        /// <summary>
+        /// The filter's own copy of the cube mesh, made on the first read.
+        /// </summary>
         public Mesh mesh
         {
             get
             {
                 if (mesh_ == null)
                 {
-                    mesh_ = new Mesh { uv = sharedMesh.uv };
+                    mesh_ = new Mesh();
                 }
                 return mesh_;
             }
