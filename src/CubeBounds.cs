@@ -18,7 +18,7 @@ public class CubeBounds  {
 		this.forward = this.rotatedForward = Vector3.forward;
 	}
 
-	public CubeBounds (Bounds bounds) {
+	public CubeBounds (Bounds bounds) : this() {
 		this.bounds = bounds;
 	}
 

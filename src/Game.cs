@@ -191,8 +191,7 @@ public class Game : MonoBehaviour
 		// Indexed by word length, so it needs size+1 slots to hold a word as long as the cube is
 		// wide.
 		int [] wordCount = new int[size+1];
-		// Each pass of this loop starts again from an empty cube; it only repeats when
-		// CompleteWordCube throws.
+		// This loop builds one cube from empty; a build that fails is restarted through Init.
 		while (!cubeDone)
 		{			
 			wordCube.InitWordCube(size, numWordsInCube, rootObject);
@@ -294,8 +293,8 @@ public class Game : MonoBehaviour
 					yield return null;
 				}
 			}
-			// If completing the cube throws, the error is logged and the outer loop begins a fresh
-			// cube.
+			// If completing the cube throws, the error is logged and the build is restarted, as at
+			// the step and iteration limits.
 			try
 			{				
 				wordCube.CompleteWordCube();
@@ -303,7 +302,8 @@ public class Game : MonoBehaviour
 			catch (System.Exception e)
 			{
 				GuiTextDebug.Log(e.ToString());
-				continue;
+				Init();
+				yield break;
 			}
 			yield return null;
 			cubeDone = true;
@@ -739,8 +739,7 @@ public class Game : MonoBehaviour
 		lc.Init(frame, letter);
 		cube.transform.rotation = rootObject.transform.rotation;
 		AddToBounds(cube);
-		// cubeCount grows with each letter cube placed and is not reset between builds, so the
-		// building percentage can go past 100.
+		// cubeCount grows with each letter cube placed and starts again with each build.
 		cubeCount++;
 		// Percentage of the full grid placed, e.g. 500 of 1000 cubes at size 10 shows 50%.
 		int pc = (int)(100.0f*(float)cubeCount/(size*size*size));
@@ -950,6 +949,7 @@ public class Game : MonoBehaviour
 			Destroy(o);
 		}
 		cubes.Clear();		
+		cubeCount = 1;
 		wordCube = new WordCube();			
 		SetRootobjectBounds();								
 		StartCoroutine(BuildWordCube());
@@ -1415,7 +1415,7 @@ public class Game : MonoBehaviour
 		}
 		else
 		{
-			cubeSelectSoundTime = cubeBuildSoundInterval;
+			cubeSelectSoundTime = cubeSoundInterval;
 			GameManager.PlaySound(cubeSound, pan);
 		}
 		isPlayingCubeSound = true;

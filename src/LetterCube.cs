@@ -35,6 +35,7 @@ public class LetterCube : MonoBehaviour
     public bool isEnabled = true;
 
     float fadeVal = 1.0f;
+    IEnumerator fadeIn, fadeOut;
     Material fadeMaterial;
     Material material;
     Material hltMaterial;
@@ -215,16 +216,15 @@ public class LetterCube : MonoBehaviour
         isFading = true;
         SetFadeMaterial();
 
-        // StopCoroutine with a freshly created enumerator does not match the running one, so a
-        // fade-in may still be active.
-        StopCoroutine(_FadeInAndEnable());
-        StartCoroutine(_FadeOutAndDisable(l, callback));
+        // A fade-in still running is stopped, so it cannot raise alpha against this fade.
+        StopCoroutine(fadeIn);
+        StartCoroutine(fadeOut = _FadeOutAndDisable(l, callback));
     }
 
     public IEnumerator _FadeOutAndDisable(Letter l, Game.RemoveLetterCallback callback)
     {
-        // The local fadeVal shadows the field, so this fade always starts fully opaque.
-        float fadeVal = 1.0f;
+        // This fade always starts fully opaque and leaves fadeVal at 0 for a later fade-in.
+        fadeVal = 1.0f;
 
         while (true)
         {
@@ -256,7 +256,7 @@ public class LetterCube : MonoBehaviour
 
     public void FadeOutAndDisableDebug(Letter l, Game.RemoveLetterCallback callback)
     {
-        StopCoroutine(_FadeInAndEnable());
+        StopCoroutine(fadeIn);
         StartCoroutine(_FadeOutAndDisableDebug(l, callback));
     }
 
@@ -295,8 +295,8 @@ public class LetterCube : MonoBehaviour
 
         isFading = true;
 
-        StopCoroutine(_FadeOutAndDisable(null, null));
-        StartCoroutine(_FadeInAndEnable());
+        StopCoroutine(fadeOut);
+        StartCoroutine(fadeIn = _FadeInAndEnable());
     }
 
     public IEnumerator _FadeInAndEnable()

@@ -99,9 +99,12 @@ public class Score : MonoBehaviour {
     {
         if(isMoving)
         {
-            // A word is still animating out: bank its points and reset now so the new word starts
-            // at 10.
-            currentScore += score;                                                                                  // Get movement out of the way before we get new score
+            // A word is still animating out: bank its points, unless Update already has, and reset
+            // now so the new word starts at 10.
+            if (!hasScored)
+            {
+                currentScore += score;                                                                              // Get movement out of the way before we get new score
+            }
             ResetScore();
         }
 
@@ -183,6 +186,7 @@ public class Score : MonoBehaviour {
         {
             totalElapsedTime = savedTime;
             score = savedScore;
+            reduce = score <= 0;
             initialTime = 0;
             text.text = score.ToString();
             savedTime = -1000;

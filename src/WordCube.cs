@@ -267,6 +267,7 @@ public class WordCube
         {
             WordCube newCube = new WordCube();
             newCube.size = this.size;
+            newCube.PreInit();
             newCube.numWordsInCube = this.numWordsInCube;
             newCube.cells = new Letter[size, size, size];
             newCube.rootObject = rootObject;
@@ -744,10 +745,13 @@ public class WordCube
             }
         }
 
-        // A dir of -1 means the line spelled the word backwards. Start and end are swapped so that
-        // the Word begins at the first character of forwardWord.
+        // A dir of -1 means the line spelled the word backwards. Start and end are swapped, in
+        // copies that leave the caller's arrays as they were, so that the Word begins at the first
+        // character of forwardWord.
         if (dir == -1)
         {
+            startPositions = (int[])startPositions.Clone();
+            endPositions = (int[])endPositions.Clone();
             for (int i = 0; i < 3; i++)
             {
                 reversePositions[i] = endPositions[i];
@@ -1140,7 +1144,7 @@ public class WordCube
         for (int i = 0; i < wordChars.Length; i++)
         {
             int j = wordChars.Length - i - 1;
-            if (targetChars[i] != '\0' && wordChars[i] != targetChars[j])
+            if (targetChars[j] != '\0' && wordChars[i] != targetChars[j])
             {
                 same = false;
                 break;
@@ -1228,6 +1232,7 @@ public class WordCube
         }
         // now lets move on to setting occluders.
         occludedWords.Clear();
+        List<Word> conflictingWords = new List<Word>();
         // The occluder pass is capped at 1000 rounds, so it ends even when no hidden word can be
         // accepted.
         int itCount = 1000;
@@ -1239,7 +1244,7 @@ public class WordCube
             Word minWord = null;
             foreach (Word w in wordsInCube)
             {
-                if (occludedWords.Contains(w) || visibleWords.Contains(w))
+                if (occludedWords.Contains(w) || visibleWords.Contains(w) || conflictingWords.Contains(w))
                 {
                     continue;
                 }
@@ -1277,6 +1282,10 @@ public class WordCube
                 occludedWords.Add(minWord);
                 minWord.HideOccluders();
                 visibleWords.Add(minWord);
+            }
+            else
+            {
+                conflictingWords.Add(minWord);
             }
         }
         // HideOccluders is applied to every accepted word once more after the loop.
@@ -1372,7 +1381,7 @@ public class WordCube
                 for (int i = size - d; i > 3; i--)
                 {
                     string subString = w.Substring(0, i);
-                    int dir = Game.wordLists.ExistsBothWays(w, ref forwardWord);
+                    int dir = Game.wordLists.ExistsBothWays(subString, ref forwardWord);
                     if (dir != 0)
                     {
 
@@ -1413,7 +1422,7 @@ public class WordCube
                 for (int i = size - e; i > 3; i--)
                 {
                     string subString = w.Substring(0, i);
-                    int dir = Game.wordLists.ExistsBothWays(w, ref forwardWord);
+                    int dir = Game.wordLists.ExistsBothWays(subString, ref forwardWord);
                     if (dir != 0)
                     {
 

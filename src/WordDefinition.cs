@@ -43,6 +43,8 @@ public class WordDefinition : MonoBehaviour
 	bool canScroll = false;
 	
 	bool panelGrown = false;
+	
+	IEnumerator growPanel, hidePanel;
 
 	void Start()
 	{
@@ -168,7 +170,7 @@ public class WordDefinition : MonoBehaviour
 		thisImage.enabled = true;
 		this.questionMark = questionMark;
 		panelGrown = false;
-		StopCoroutine(HidePanel());
+		StopCoroutine(hidePanel);
 		isShowing = true;		
 		firstScroll = 4;
 		
@@ -183,7 +185,7 @@ public class WordDefinition : MonoBehaviour
 		
 		scrollCount = 0;
 		
-		StartCoroutine(GrowPanel());
+		StartCoroutine(growPanel = GrowPanel());
 	}
 	
 	void SetHeight()
@@ -201,8 +203,8 @@ public class WordDefinition : MonoBehaviour
 	
 	public void HideDefinition()
 	{
-		StopCoroutine(GrowPanel());
-		StartCoroutine(HidePanel());
+		StopCoroutine(growPanel);
+		StartCoroutine(hidePanel = HidePanel());
 		thisImage.enabled = false;
 		sr.vertical = false;
 		isShowing = false;

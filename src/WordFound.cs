@@ -67,8 +67,8 @@ public class WordFound : MonoBehaviour
 	
 	public void SetText(string text)
 	{
-		// SetText, Found and Bonus can run before Start, so the Text component is fetched here if
-		// it is still missing.
+		// SetText can run before Start, so the Text component is fetched here if it is still
+		// missing; Found and Bonus run Start themselves.
 		if(textArea == null)
 		{
 			textArea = GetComponent<Text>();
@@ -80,9 +80,9 @@ public class WordFound : MonoBehaviour
 
 	public void Found(string word)
 	{
-		if(textArea == null)
+		if(wordDefScript == null)
 		{
-			textArea = GetComponent<Text>();
+			Start();
 		}		
 
 		textArea.alignment = TextAnchor.MiddleLeft;
@@ -100,9 +100,9 @@ public class WordFound : MonoBehaviour
 	
 	public void Bonus(string word)
 	{
-		if(textArea == null)
+		if(wordDefScript == null)
 		{
-			textArea = GetComponent<Text>();
+			Start();
 		}		
 
 		textArea.alignment = TextAnchor.MiddleLeft;

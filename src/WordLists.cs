@@ -182,7 +182,7 @@ public class WordLists : MonoBehaviour
 			}
 			
 			var defs = wordsDictionary.GetDefinition(word).Split(new string[]{"\r\n"}, System.StringSplitOptions.RemoveEmptyEntries);
-			return defs[random.Next(defs.Length)];
+			return defs.Length > 0 ? defs[random.Next(defs.Length)] : string.Empty;
 		}
 		
 		return null;
@@ -214,10 +214,10 @@ public class WordLists : MonoBehaviour
 				{
 					s3 = s2[1];
 				}
-				// words is appended before wordList.Add, so a repeated word still lands in words
-				// when the dictionary Add throws.
-				words.Add(str);
+				// wordList.Add comes first, so a repeated word throws before it lands in words
+				// and the two stay alike.
 				wordList.Add(str, s3);
+				words.Add(str);
 			}
 			catch(Exception)
 			{

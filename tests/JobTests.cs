@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GooglePlayGames;
@@ -79,6 +80,21 @@ public class JobTests
         Assert.Equal(words - 1, Play.Words(game).Count);
         Assert.Equal(10, game.GetComponent<Score>().currentScore);
         Assert.DoesNotMatch("\\b" + word.characters + "\\b", Play.Text("Words"));
+
+        var tried = new List<Word>();
+        Word next = null;
+        while (next == null)
+        {
+            word = Play.SeenWord(game, w => !tried.Contains(w));
+            tried.Add(word);
+            next = Play.Words(game).FirstOrDefault(w => w != word && w.letters.All(Play.Seen) && !w.letters.Intersect(word.letters).Any());
+        }
+        Play.DragAcross(word.letters);
+        Play.Wait(0.6f);
+        int banked = game.GetComponent<Score>().currentScore;
+        Play.DragAcross(next.letters);
+        Play.Wait(2);
+        Assert.Equal(banked + 10, game.GetComponent<Score>().currentScore);
     }
 
     [Fact]
@@ -171,6 +187,16 @@ public class JobTests
         Assert.True(Angle(turn, Game.rootObject.transform.rotation) < 0.1f);
         Assert.Equal(points, game.GetComponent<Score>().currentScore);
         Assert.InRange(Play.Cube(game).gameTime, time, time + 1.1f);
+
+        Play.Until(() => Play.Text("Number") == "0");
+        Play.Click("Menu button");
+        Play.Click("Quit");
+        Play.Click("SaveAndQuit");
+        Play.Until(() => GameObject.Find("MainMenu") != null);
+        Play.Click("Load Game");
+        Play.Until(() => GameObject.Find("Game") != null);
+        Play.Wait(35);
+        Assert.Equal("-3", Play.Text("Number"));
     }
 
     [Fact]
@@ -329,6 +355,13 @@ public class JobTests
         Assert.Null(GameObject.Find("buynow"));
         Assert.Contains(word.characters + ":", Play.Text("Definition"));
         Assert.Contains("1 - ", Play.Text("Definition"));
+
+        word = Play.SeenWord(game);
+        Play.Click("Down arrow");
+        Play.DragAcross(word.letters);
+        Play.Click("Question mark");
+        Play.Wait(2);
+        Assert.Equal(0, GameObject.Find("Definition panel").transform.localPosition.y);
     }
 
     [Fact]

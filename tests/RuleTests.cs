@@ -30,6 +30,7 @@ public class RuleTests
         Assert.Equal(0, lists.ExistsBothWays("CAT", ref actual));
         Assert.Equal("a small furry pet that purrs", lists.GetDefinition("CAT", true));
         Assert.Equal(string.Empty, lists.GetDefinition("QZX", true));
+        Assert.Equal(string.Empty, lists.GetDefinition("QZX", false));
     }
 
     [Fact]
@@ -113,6 +114,22 @@ public class RuleTests
         Assert.False(cube.BadCube());
         Assert.True(cube.RemoveNullLetters(true, null));
         Assert.DoesNotContain(cube.nullLetters, l => l.IsIsolated());
+    }
+
+    [Fact]
+    public void AHiddenWordWhoseOccludersBelongToASeenWordIsPassedOverForTheNext()
+    {
+        Game.size = 5;
+        var cube = new WordCube();
+        cube.InitWordCube(5, 3, null);
+        var seen = new Word(new[] { 1, 0, 2 }, new[] { 3, 0, 2 }, new[] { 1, 0, 0 }, "CAT", cube.cells, null);
+        var under = new Word(new[] { 1, 1, 2 }, new[] { 3, 1, 2 }, new[] { 1, 0, 0 }, "DOG", cube.cells, null);
+        var deep = new Word(new[] { 1, 3, 2 }, new[] { 4, 3, 2 }, new[] { 1, 0, 0 }, "BIRD", cube.cells, null);
+        cube.wordsInCube.AddRange(new[] { seen, under, deep });
+        cube.CompleteWordCube();
+        cube.nullLetters.Clear();
+        cube.GetVisibleWords(null);
+        Assert.Equal(new[] { seen, deep }, cube.visibleWords);
     }
 
     [Fact]
