@@ -200,10 +200,11 @@ public class GameManager : MonoBehaviour
 		{
 
 			BinaryFormatter bf = new BinaryFormatter();
-			FileStream file = File.Create(Application.persistentDataPath + "/" + SAVED_GAMES_FILENAME);
-
-			bf.Serialize(file, wordCube);
-			file.Close();
+			using (FileStream file = File.Create(Application.persistentDataPath + "/" + SAVED_GAMES_FILENAME))
+			{
+				bf.Serialize(file, wordCube);
+				file.Close();
+			}
 			PlayerPrefs.SetInt("gamesaved", 1);
 		}
 		catch (Exception e)
@@ -222,12 +223,14 @@ public class GameManager : MonoBehaviour
 			if (HasSavedGame)
 			{
 				BinaryFormatter bf = new BinaryFormatter();
-				FileStream file = File.Open(Application.persistentDataPath + "/" + SAVED_GAMES_FILENAME, FileMode.Open);
-
-				WordCube wc = (WordCube)bf.Deserialize(file);
-				wordCube = wc;
-				file.Close();
-				file.Dispose();
+				WordCube wc;
+				using (FileStream file = File.Open(Application.persistentDataPath + "/" + SAVED_GAMES_FILENAME, FileMode.Open))
+				{
+					wc = (WordCube)bf.Deserialize(file);
+					wordCube = wc;
+					file.Close();
+					file.Dispose();
+				}
 				bf = null;
 				wc.PreInit();
 				wc.PostDeserialize();
@@ -377,7 +380,7 @@ public class GameManager : MonoBehaviour
 			muteMusic = GameServices.GetInt("mutemusic") == 1 ? true : false;
 			if (music.isPlaying)
 			{
-				if (AudioListener.volume == 0 || music.isPlaying)
+				if (AudioListener.volume == 0 || muteMusic)
 					music.Pause();
 			}
 
@@ -521,7 +524,7 @@ public class GameManager : MonoBehaviour
 			elapsedFadeMusicTime += Time.deltaTime;
 			if (elapsedFadeMusicTime > fadeMusicInTime)
 				elapsedFadeMusicTime = fadeMusicInTime;
-			float vol = maxVolume - ((fadeMusicInTime - elapsedFadeMusicTime) / elapsedFadeMusicTime);
+			float vol = maxVolume * elapsedFadeMusicTime / fadeMusicInTime;
 			if (music.isPlaying)
 				music.volume = vol;
 			if (vol >= maxVolume)
@@ -564,7 +567,7 @@ public class GameManager : MonoBehaviour
 			muteMusic = GameServices.GetInt("mutemusic") == 1 ? true : false;
 			if (music.isPlaying)
 			{
-				if (AudioListener.volume == 0 || music.isPlaying)
+				if (AudioListener.volume == 0 || muteMusic)
 				{
 					music.Pause();
 					Debug.Log("pausing 1");
@@ -845,6 +848,7 @@ public class GameManager : MonoBehaviour
 	private void EndPauseMenu()
 	{
 		elapsedtime = 0;
+		startMenuTime = Time.realtimeSinceStartup;
 		transitionMenuOut = true;
 
 	}

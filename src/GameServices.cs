@@ -123,12 +123,11 @@ public static class GameServices
 		if (GameManager.uryhngfut) return;
 		Debug.Log("Unity ads: showing ad");
 		
-		// The panel reference is replaced even when the call then returns because an ad is already
-		// up.
-		myAd = banner;
+		// The panel reference is kept while an ad is already up, so KillAd hides the one shown.
 		if (isShowingAd) {
 			return;
 		}
+		myAd = banner;
 
 		// isShowingAd is false here, so KillAd only clears the timers and the exit countdown.
 		KillAd();

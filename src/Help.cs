@@ -296,7 +296,8 @@ public class Help : MonoBehaviour
 				switchScreen = false;
 				direction = Vector2.zero;
 				oldTime = Time.realtimeSinceStartup;
-				oldPos = Vector2.zero;
+				oldPos = touch.position;
+				swipeSpeed = 0;
 				
 				break;
 
@@ -466,7 +467,7 @@ public class Help : MonoBehaviour
 			GUI.DrawTexture(new Rect(x, y, px(t.width), px(t.height)), t);
 			
 			x = px(100);
-			w = endX - px(200);
+			w = endX - startX - px(200);
 			h = px(500);
 			GUI.Label(new Rect(startX + x, y, w, h), "Words ONLY go in straight lines, and NEVER around corners.");
 			

@@ -109,7 +109,7 @@ public class MainMenu : MonoBehaviour
         Vector3 p = rt1.localPosition;
         p.x += Time.deltaTime*speed;
         // Panel (1) wraps back to 0 after travelling one width; Panel (2) wraps back to its start
-        // once it reaches 0, keeping the pair aligned.
+        // once it passes 2, also one width on, keeping the pair aligned.
         if(p.x > rt1.rect.width)
         {
             p.x = 0;
@@ -117,7 +117,7 @@ public class MainMenu : MonoBehaviour
         rt1.localPosition = p;
         p = rt2.localPosition;
         p.x += Time.deltaTime * speed;
-        if (p.x > 0)
+        if (p.x > 2)
         {
             p.x = -rt2.rect.width + 2;
         }
