@@ -203,7 +203,6 @@ public class GameManager : MonoBehaviour
 			using (FileStream file = File.Create(Application.persistentDataPath + "/" + SAVED_GAMES_FILENAME))
 			{
 				bf.Serialize(file, wordCube);
-				file.Close();
 			}
 			PlayerPrefs.SetInt("gamesaved", 1);
 		}
@@ -228,8 +227,6 @@ public class GameManager : MonoBehaviour
 				{
 					wc = (WordCube)bf.Deserialize(file);
 					wordCube = wc;
-					file.Close();
-					file.Dispose();
 				}
 				bf = null;
 				wc.PreInit();
