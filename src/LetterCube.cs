@@ -217,7 +217,10 @@ public class LetterCube : MonoBehaviour
         SetFadeMaterial();
 
         // A fade-in still running is stopped, so it cannot raise alpha against this fade.
-        StopCoroutine(fadeIn);
+        if (fadeIn != null)
+        {
+            StopCoroutine(fadeIn);
+        }
         StartCoroutine(fadeOut = _FadeOutAndDisable(l, callback));
     }
 
@@ -256,7 +259,10 @@ public class LetterCube : MonoBehaviour
 
     public void FadeOutAndDisableDebug(Letter l, Game.RemoveLetterCallback callback)
     {
-        StopCoroutine(fadeIn);
+        if (fadeIn != null)
+        {
+            StopCoroutine(fadeIn);
+        }
         StartCoroutine(_FadeOutAndDisableDebug(l, callback));
     }
 
@@ -295,7 +301,10 @@ public class LetterCube : MonoBehaviour
 
         isFading = true;
 
-        StopCoroutine(fadeOut);
+        if (fadeOut != null)
+        {
+            StopCoroutine(fadeOut);
+        }
         StartCoroutine(fadeIn = _FadeInAndEnable());
     }
 

@@ -170,7 +170,10 @@ public class WordDefinition : MonoBehaviour
 		thisImage.enabled = true;
 		this.questionMark = questionMark;
 		panelGrown = false;
-		StopCoroutine(hidePanel);
+		if(hidePanel != null)
+		{
+			StopCoroutine(hidePanel);
+		}
 		isShowing = true;		
 		firstScroll = 4;
 		
@@ -203,7 +206,10 @@ public class WordDefinition : MonoBehaviour
 	
 	public void HideDefinition()
 	{
-		StopCoroutine(growPanel);
+		if(growPanel != null)
+		{
+			StopCoroutine(growPanel);
+		}
 		StartCoroutine(hidePanel = HidePanel());
 		thisImage.enabled = false;
 		sr.vertical = false;

@@ -375,6 +375,10 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine)
         {
+            if (routine == null)
+            {
+                throw new NullReferenceException("routine is null");
+            }
             foreach (Coroutine c in Player.coroutines)
             {
                 if (c.routine == routine)
