@@ -171,7 +171,7 @@ public class Game : MonoBehaviour
 		WordText wt = GetComponent<WordText>();
 		wf = GameObject.FindGameObjectWithTag("wordfound").GetComponent<WordFound>();
 		// This percentage is never used; AddLetterCube computes and shows its own.
-		int pc = (int)(100.0f*(float)cubeCount/(size*size*size));
+		int pc = (int)(100.0f*cubeCount/(size*size*size));
 		wf.SetText("Building... 0%");
 		// Word lists may still be loading; building cannot start until they are complete.
 		while (!wordLists.complete)
@@ -265,7 +265,7 @@ public class Game : MonoBehaviour
 					yield break;
 				}
 				//Iterations not decreasing enough?												
-                float amtDone = (float)wordCube.wordsInCube.Count/(float)numWordsInCube;
+                float amtDone = (float)wordCube.wordsInCube.Count/numWordsInCube;
 				// stepArray is a ring of the last numStepTests progress readings.
 				stepArray[stepCount] = amtDone;
 				// The ring is only compared once it has been filled at least once.
@@ -727,7 +727,7 @@ public class Game : MonoBehaviour
 		mr.material.color = Color.white;
 		// Centres the grid on the root, e.g. size 10 with dims 1 gives offset 4.5, so cells 0..9
 		// map to -4.5..4.5.
-		float offset = ((float)size - 1) * dims / 2.0f;
+		float offset = (size - 1) * dims / 2.0f;
 		Vector3 invOffset = new Vector3(offset, offset, -offset);
 		currPos.x = dims * letter.cubePositions[0];
 		currPos.y = dims * letter.cubePositions[1];
@@ -742,7 +742,7 @@ public class Game : MonoBehaviour
 		// cubeCount grows with each letter cube placed and starts again with each build.
 		cubeCount++;
 		// Percentage of the full grid placed, e.g. 500 of 1000 cubes at size 10 shows 50%.
-		int pc = (int)(100.0f*(float)cubeCount/(size*size*size));
+		int pc = (int)(100.0f*cubeCount/(size*size*size));
 		if (wf != null)
 		{
 			wf.SetText("Building... " + pc + "%");
@@ -871,7 +871,7 @@ public class Game : MonoBehaviour
 		// Three copies of the first arrow fill slots 1 to 3.
 		for (int j = 1; j < 4; j++)
 		{
-			uiArrows[j] = (GameObject)Instantiate(uiArrow);
+			uiArrows[j] = Instantiate(uiArrow);
 		}
 		// Only arrows 2 and 3 are rotated and made transparent; cases 0 and 1 are never reached
 		// here.

@@ -371,7 +371,7 @@ public class GameManager : MonoBehaviour
 	{
 		music = GameObject.Find("Music").GetComponent<AudioSource>();
 
-		AudioListener.volume = 1 - (float)GameServices.GetInt("mutesound");
+		AudioListener.volume = 1 - GameServices.GetInt("mutesound");
 		if (music != null)
 		{
 			muteMusic = GameServices.GetInt("mutemusic") == 1 ? true : false;
@@ -558,7 +558,7 @@ public class GameManager : MonoBehaviour
 
 	public static void SetSoundMute()
 	{
-		AudioListener.volume = 1 - (float)GameServices.GetInt("mutesound");
+		AudioListener.volume = 1 - GameServices.GetInt("mutesound");
 		if (music != null)
 		{
 			muteMusic = GameServices.GetInt("mutemusic") == 1 ? true : false;
@@ -615,7 +615,7 @@ public class GameManager : MonoBehaviour
 	{
 		int ti = (int)time;
 		int minutes = ti / 60;
-		ti = (int)(ti % 60);
+		ti = ti % 60;
 		string secs = ti < 10 ? "0" : string.Empty;
 		string forText = minutes.ToString() + ":" + secs + ti.ToString();
 

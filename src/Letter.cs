@@ -254,9 +254,9 @@ public class Letter
     /// </summary>
     public Letter GetAdjacentLetter(Vector3 v)
     {
-        float x = (float)cubePositions[0];
-        float y = (float)cubePositions[1];
-        float z = (float)cubePositions[2];
+        float x = cubePositions[0];
+        float y = cubePositions[1];
+        float z = cubePositions[2];
         x += v.x;
         y += v.y;
         z += v.z;

@@ -61,7 +61,7 @@ public class Score : MonoBehaviour {
             numberRT=GameObject.Find("Progress number").GetComponent<RectTransform>();
             timePanelRT = numberRT.GetComponent<RectTransform>();
 
-            timePos = (Vector2)number.transform.localPosition;
+            timePos = number.transform.localPosition;
 
 			barRed.SetActive (false);
 			text = number.GetComponentInChildren<Text> ();
@@ -213,7 +213,7 @@ public class Score : MonoBehaviour {
 
             if (elapsedTime >= decay)
             {
-                timePos = (Vector2)number.transform.localPosition;
+                timePos = number.transform.localPosition;
                 elapsedTime = 0;
                 score--;
                 text.text = score.ToString();

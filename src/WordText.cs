@@ -177,7 +177,7 @@ public class WordText : MonoBehaviour
 								else
 								{
 						    		// Hidden words are drawn in #808080.
-						    		string colorStr = string.Format("#{0:x2}{1:x2}{2:x2}", (int)(128), (int)(128), (int)(128));
+						    		string colorStr = string.Format("#{0:x2}{1:x2}{2:x2}", 128, 128, 128);
 						    		str += "<color=" + colorStr + ">" + s + "</color>";
 								}
 							}
