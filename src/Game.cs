@@ -1427,8 +1427,7 @@ public class Game : MonoBehaviour
 		{
 			return 0;
 		}
-		int s = score.GetScore;
-		return s;
+		return score.GetScore;
 	}
 	/// <summary>
 	/// Ends the round once: clears the save, stops the timer and fills the digit cubes for time,
@@ -2448,7 +2447,6 @@ public class Game : MonoBehaviour
 	private float GetCurrentAngle(Vector3 pos)
 	{
 		pos.z = 0;
-		float angle;
 		float cosUpAngle = Vector3.Dot(pos, Vector3.up);
 		float cosRightAngle = Vector3.Dot(pos, Vector3.right);
 		float acosAngle = Mathf.Acos(cosRightAngle);
@@ -2456,8 +2454,7 @@ public class Game : MonoBehaviour
 		{
 			acosAngle = Mathf.PI * 2 - acosAngle;
 		}
-		angle = acosAngle;
-		return angle;
+		return acosAngle;
 	}
 	/// <summary>
 	/// After a spin, turns every letter cube 90 degrees whenever the cube's forward or up axis

@@ -617,9 +617,7 @@ public class GameManager : MonoBehaviour
 		int minutes = ti / 60;
 		ti = ti % 60;
 		string secs = ti < 10 ? "0" : string.Empty;
-		string forText = minutes.ToString() + ":" + secs + ti.ToString();
-
-		return forText;
+		return minutes.ToString() + ":" + secs + ti.ToString();
 
 	}
 	private void DrawOverlay()

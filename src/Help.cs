@@ -413,9 +413,6 @@ public class Help : MonoBehaviour
 
 		int x;
 		int y;
-		int up;
-		
-		float alpha = 0.5f;
 		
 		int w;
 		int h;
@@ -637,8 +634,6 @@ public class Help : MonoBehaviour
 		y += px(100);
 		
 		GUI.Label(new Rect(x, y, w, px(160)), "To get the ball back, you must connect the pipes so the ball rolls all the way down to the outlet pipe at the bottom.");
-		
-		float _fontsizef = GameManager.px * 1.55f;
 		
 		label.fontSize = labelFontSize;
 	}

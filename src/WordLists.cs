@@ -44,13 +44,11 @@ public class WordLists : MonoBehaviour
 		    if(filePath.Contains("://")){
 		                WWW www = new WWW(filePath);
 		                yield return www;
-		                var dataAsJson = www.text;
-		                data = dataAsJson.Split(new string[]{"\r\n"}, System.StringSplitOptions.RemoveEmptyEntries);
+		                data = www.text.Split(new string[]{"\r\n"}, System.StringSplitOptions.RemoveEmptyEntries);
 		    }else{
 		    	try
 		    	{
-			    	var result = File.ReadAllText(filePath);
-			    	data = result.Split(new string[]{"\r\n"}, System.StringSplitOptions.RemoveEmptyEntries);
+			    	data = File.ReadAllText(filePath).Split(new string[]{"\r\n"}, System.StringSplitOptions.RemoveEmptyEntries);
 			    }
 			    catch(Exception e){
 			    	GuiTextDebug.Log(e.ToString());
@@ -236,8 +234,7 @@ public class WordLists : MonoBehaviour
 				// When the list is empty, Next(0) returns 0 and words[0] throws. The exception is
 				// caught and an empty string is returned.
 				int randomWordId = random.Next(wordList.Count);
-				string wfc = words[randomWordId];
-				return wfc;
+				return words[randomWordId];
 			}
 			catch(Exception)
 			{
