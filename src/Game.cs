@@ -99,7 +99,7 @@ public class Game : MonoBehaviour
 	private float zSpinDir = 0;
 	private bool lastSpinXY;
 	private List<GameObject> culledCubes = new List<GameObject>();
-	private Vector3[] rays = new Vector3[4];
+	private Vector3[] rays = new Vector3[c_numRays];
 	private const int c_numRays = 4;
 	private bool userRotated = true;
 	private bool firstScore = true;
@@ -1158,10 +1158,10 @@ public class Game : MonoBehaviour
 			}
 		}
 		string backword = string.Empty;
-		// A nonzero res means the string is a word forwards or backwards; 1 is taken as forwards,
-		// so the start and end cells swap for other values.
+		// Unless res is notExists, the string is a word read forwards or backwards; read backwards,
+		// its start and end cells swap.
 		int res = wordLists.ExistsBothWays(s, ref backword);
-		if (res != 0)
+		if (res != wordExists.notExists)
 		{	
 			foreach (Letter l in lettersList)
 			{
@@ -1171,7 +1171,7 @@ public class Game : MonoBehaviour
 				{
 					Debug.Log("EXTRA WORD: " + backword);				
 					int[] l0, l1;
-					if (res == 1)
+					if (res == wordExists.forwards)
 					{
 						l0 = lettersList[0].cubePositions;
 						l1 = lettersList[lettersList.Count - 1].cubePositions;

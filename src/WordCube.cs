@@ -639,7 +639,7 @@ public class WordCube
                 continue;
             }
             int dir = Game.wordLists.ExistsBothWays(w, ref forwardWord);
-            if (dir != 0)
+            if (dir != wordExists.notExists)
             {
                 // The result keeps the length returned by the last lookup that matched. Every
                 // lookup that matches calls AddExtraWord, so one line can add several words.
@@ -675,7 +675,7 @@ public class WordCube
                 continue;
             }
             int dir = Game.wordLists.ExistsBothWays(w, ref forwardWord);
-            if (dir != 0)
+            if (dir != wordExists.notExists)
             {
                 result = AddExtraWord(forwardWord, startPositions, endPositions, dir);
             }
@@ -709,7 +709,7 @@ public class WordCube
                 continue;
             }
             int dir = Game.wordLists.ExistsBothWays(w, ref forwardWord);
-            if (dir != 0)
+            if (dir != wordExists.notExists)
             {
                 result = AddExtraWord(forwardWord, startPositions, endPositions, dir);
             }
@@ -745,10 +745,10 @@ public class WordCube
             }
         }
 
-        // A dir of -1 means the line spelled the word backwards. Start and end are swapped, in
+        // A dir of backwards means the line spelled the word backwards. Start and end are swapped, in
         // copies that leave the caller's arrays as they were, so that the Word begins at the first
         // character of forwardWord.
-        if (dir == -1)
+        if (dir == wordExists.backwards)
         {
             startPositions = (int[])startPositions.Clone();
             endPositions = (int[])endPositions.Clone();
@@ -1382,7 +1382,7 @@ public class WordCube
                 {
                     string subString = w.Substring(0, i);
                     int dir = Game.wordLists.ExistsBothWays(subString, ref forwardWord);
-                    if (dir != 0)
+                    if (dir != wordExists.notExists)
                     {
 
                         endPositions[aIndex] = d + i - 1;
@@ -1423,7 +1423,7 @@ public class WordCube
                 {
                     string subString = w.Substring(0, i);
                     int dir = Game.wordLists.ExistsBothWays(subString, ref forwardWord);
-                    if (dir != 0)
+                    if (dir != wordExists.notExists)
                     {
 
                         endPositions[bIndex] = e + i - 1;
@@ -1464,7 +1464,7 @@ public class WordCube
                                 continue;
                             }
                             int dir = Game.wordLists.ExistsBothWays(w, ref forwardWord);
-                            if (dir != 0)
+                            if (dir != wordExists.notExists)
                             {
                                 AddExtraWord(forwardWord, startPositions, endPositions, dir);
                             }
@@ -1482,7 +1482,7 @@ public class WordCube
                                 continue;
                             }
                             int dir = Game.wordLists.ExistsBothWays(w, ref forwardWord);
-                            if (dir != 0)
+                            if (dir != wordExists.notExists)
                             {
                                 AddExtraWord(forwardWord, startPositions, endPositions, dir);
                             }
@@ -1501,7 +1501,7 @@ public class WordCube
                                 continue;
                             }
                             int dir = Game.wordLists.ExistsBothWays(w, ref forwardWord);
-                            if (dir != 0)
+                            if (dir != wordExists.notExists)
                             {
                                 AddExtraWord(forwardWord, startPositions, endPositions, dir);
                             }
