@@ -1157,10 +1157,10 @@ public class Game : MonoBehaviour
 				return 1;
 			}
 		}
-		string backword = string.Empty;
+		string actualWord = string.Empty;
 		// Unless res is notExists, the string is a word read forwards or backwards; read backwards,
 		// its start and end cells swap.
-		int res = wordLists.ExistsBothWays(s, ref backword);
+		int res = wordLists.ExistsBothWays(s, ref actualWord);
 		if (res != wordExists.notExists)
 		{	
 			foreach (Letter l in lettersList)
@@ -1169,7 +1169,7 @@ public class Game : MonoBehaviour
 				// cube word.
 				if (l.words.Count == 0)
 				{
-					Debug.Log("EXTRA WORD: " + backword);				
+					Debug.Log("EXTRA WORD: " + actualWord);				
 					int[] l0, l1;
 					if (res == wordExists.forwards)
 					{
@@ -1192,7 +1192,7 @@ public class Game : MonoBehaviour
 							delta[i] = 0;
 						}
 					}
-					word = new Word(l0, l1, delta, backword, wordCube.cells, rootObject);
+					word = new Word(l0, l1, delta, actualWord, wordCube.cells, rootObject);
 					Debug.Log("Returned word: " + word);
 					return 2;
 				}

@@ -587,8 +587,8 @@ public class GameManager : MonoBehaviour
 		if (mute || isGamePaused)
 		{
 			playingSounds.Clear();
-			AudioSource[] ass = GameObject.FindObjectsOfType<AudioSource>();
-			foreach (AudioSource audioSource in ass)
+			AudioSource[] audioSources = GameObject.FindObjectsOfType<AudioSource>();
+			foreach (AudioSource audioSource in audioSources)
 			{
 				if (audioSource.isPlaying)
 				{

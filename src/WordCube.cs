@@ -10,7 +10,7 @@ using System.Linq;
 public class WordCube
 {
     #region Public Members
-    private const float __d = 0.3f;
+    private const float maxFacingDot = 0.3f;
     public static int numDimensions = 3;
     public float q_x;
     public float q_y;
@@ -1568,7 +1568,7 @@ public class WordCube
                         // A face counts as possibly facing the camera when the dot product of the
                         // camera's forward vector and the rotated face normal is below 0.3. Only
                         // such faces can make a block need drawing.
-                        if (dot < __d)
+                        if (dot < maxFacingDot)
                         {
                             // An adjacent entry of -1 on any axis means that side has no
                             // neighbour. The letter is on the outer shell, so that face is
