@@ -170,8 +170,6 @@ public class Game : MonoBehaviour
 		cubeCount++;
 		WordText wt = GetComponent<WordText>();
 		wf = GameObject.FindGameObjectWithTag("wordfound").GetComponent<WordFound>();
-		// This percentage is never used; AddLetterCube computes and shows its own.
-		int pc = (int)(100.0f*cubeCount/(size*size*size));
 		wf.SetText("Building... 0%");
 		// Word lists may still be loading; building cannot start until they are complete.
 		while (!wordLists.complete)
@@ -1470,7 +1468,6 @@ public class Game : MonoBehaviour
 		GameObject hours = GameObject.Find("hours");
 		GameObject ssl = GameObject.Find("s10");
 		GameObject sl = GameObject.Find("s1");		
-		GameObject secs = GameObject.Find("secs");		
 		float gt = wordCube.gameTime;		
 		// Splits seconds into digits, e.g. 3725 s gives hours 1, tens of minutes 0, minutes 2,
 		// tens of seconds 0, seconds 5.

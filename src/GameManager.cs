@@ -661,7 +661,6 @@ public class GameManager : MonoBehaviour
 		{
 			GameServices.SetInt(FIRST_HELP, 0);
 		}
-		int firstHelp = GameServices.GetInt(FIRST_HELP);
 
 		fontSize = GameServices.GetInt("largetext") == 1 ? largeFontSize : defaultFontSize;
 	}

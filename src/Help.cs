@@ -400,7 +400,6 @@ public class Help : MonoBehaviour
 	private void DrawScreen(int p)
 	{
 		int a = (int) dist + p * Screen.width;
-		float pxScale = GameManager.px;
 		
 		int startX = (int) (dist + Screen.width * p);
 		int endX = (int) (dist + Screen.width * (p + 1));
@@ -416,8 +415,6 @@ public class Help : MonoBehaviour
 		
 		int w;
 		int h;
-		
-		int top = (currentDifficulty == 1) ? px(20) : px(1);
 		
 		switch (screenIndex)
 		{

@@ -234,7 +234,6 @@ public class MainMenu : MonoBehaviour
         Debug.Log((mutesound == 1) ? "Sound muted" : "Sound on");
 
         Toggle t=GameObject.Find("Toggle").GetComponent<Toggle>();
-        int x = GameServices.GetInt("largetext");
         // Setting isOn raises the toggle's change event; the flag makes ToggleTextSize ignore it
         // so showing options does not flip the setting.
         canToggleTextSize = false;
