@@ -745,9 +745,9 @@ public class WordCube
             }
         }
 
-        // A dir of backwards means the line spelled the word backwards. Start and end are swapped, in
-        // copies that leave the caller's arrays as they were, so that the Word begins at the first
-        // character of forwardWord.
+        // A dir of backwards means the line spelled the word in reverse. Start and end are
+        // swapped, in copies that leave the caller's arrays as they were, so that the Word begins
+        // at the first character of forwardWord.
         if (dir == wordExists.backwards)
         {
             startPositions = (int[])startPositions.Clone();
